@@ -97,6 +97,7 @@ namespace Common
         /// <returns>增加成功，它将返回true，否则为false</returns>
         public bool Add<T>(string key, T t, int timeout)
         {
+            var added = this.Redis.Add<T>(key, t);
             if (timeout >= 0)
             {
                 if (timeout > 0)
@@ -105,7 +106,7 @@ namespace Common
                 }
                 this.Redis.Expire(key, secondsTimeOut);
             }
-            return this.Redis.Add<T>(key, t);
+            return added;
         }
         /// <summary>
         /// 在指定key的list中添加一组数据

@@ -37,9 +37,9 @@ namespace Common.Tests
             var redis = new RedisHelper();
             string key = NewKey();
             Assert.True(redis.Add(key, "first", 5));
+            Assert.InRange(redis.TTL(key), 1, 5);
             Assert.False(redis.Add(key, "second", 5));
             Assert.Equal("first", redis.Get<string>(key));
-            redis.Remove(key);
         }
 
         [Fact]
