@@ -15,7 +15,7 @@ namespace ServiceStack.Redis
 
         public RedisClient(string host, int port)
         {
-            connection = new Lazy<ConnectionMultiplexer>(() => ConnectionMultiplexer.Connect(host + ":" + port + ",allowAdmin=true"));
+            connection = new Lazy<ConnectionMultiplexer>(() => ConnectionMultiplexer.Connect(host + ":" + port));
         }
 
         internal IDatabase Db => connection.Value.GetDatabase();
