@@ -23,7 +23,7 @@ namespace Common
                 cookie = new HttpCookie(RedisSessionCookiesId);
                 cookie.Value = id.ToString();
                 cookie.Expires = DateTime.Now.AddDays(1);
-                cookie.Domain = "localhost";
+                cookie.Domain = HttpContext.Current.Request.Url.Host;
                 cookie.HttpOnly = true;
                 cookie.Secure = HttpContext.Current.Request.IsSecureConnection;
                 HttpContext.Current.Response.Cookies.Add(cookie);

@@ -63,7 +63,11 @@ namespace Common
         #endregion
 
         #region 定义redis 进行使用
-        public RedisHelper Redis = new RedisHelper(true);
+        /// <summary>
+        /// 所有 SessionHelper 共用一个池化连接，不在每次请求时新建
+        /// </summary>
+        static readonly RedisHelper SharedRedis = new RedisHelper(true);
+        public RedisHelper Redis = SharedRedis;
         #endregion
         #region 定义超时时间
         public int SessionTime = 1800;

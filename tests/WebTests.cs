@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Web;
 using Common;
 using Example;
 using Xunit;
@@ -27,7 +28,13 @@ namespace Common.Tests
             string newId = CookieHelper.CreatSessionCookie();
             Assert.True(Guid.TryParse(newId, out _));
             Assert.Equal(newId, response.Cookies["RedisSessionCookiesId"].Value);
+
+            HttpContext.Current = new HttpContext(new HttpRequest("", "http://www.example.com/", ""), new HttpResponse(TextWriter.Null));
+            CookieHelper.CreatSessionCookie();
+            Assert.Equal("www.example.com", HttpContext.Current.Response.Cookies["RedisSessionCookiesId"].Domain);
         }
+
+        public class User { public string Name { get; set; } }
 
         [Fact]
         public void SessionFollowsTheCookie()
@@ -42,6 +49,9 @@ namespace Common.Tests
             session.Redis.Expire(id + "_name", 5);
             Assert.Equal("Alice", session["name"]);
             Assert.InRange(session.Redis.TTL(id + "_name"), 6, 1800);
+            session["user"] = new User { Name = "Alice" };
+            Assert.Equal("Alice", Assert.IsType<User>(new SessionHelper()["user"]).Name);
+            Assert.Same(session.Redis, new SessionHelper().Redis);
 
             Program.Request(null);
             Assert.Null(session["name"]);

@@ -1,5 +1,6 @@
 // Stand-in for ServiceStack.Redis's RedisClient (not served by NuGet): only the members that src/ calls.
-// Commands go to a real Redis server through StackExchange.Redis; values are stored as JSON.
+// Commands go to a real Redis server through StackExchange.Redis; values are stored as JSON, with the type name
+// where the runtime type is not the declared one (an entity stored as object), so it reads back as that type.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -20,20 +21,26 @@ namespace ServiceStack.Redis
 
         internal IDatabase Db => connection.Value.GetDatabase();
 
-        public bool Set<T>(string key, T value) => Db.StringSet(key, JsonConvert.SerializeObject(value));
+        static readonly JsonSerializerSettings TypeNames = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.Auto };
+
+        internal static string ToJson<T>(T value) => JsonConvert.SerializeObject(value, typeof(T), TypeNames);
+
+        internal static T FromJson<T>(string json) => JsonConvert.DeserializeObject<T>(json, TypeNames);
+
+        public bool Set<T>(string key, T value) => Db.StringSet(key, ToJson(value));
 
         public bool Set<T>(string key, T value, DateTime expiresAt) =>
-            Db.StringSet(key, JsonConvert.SerializeObject(value), expiresAt - DateTime.Now);
+            Db.StringSet(key, ToJson(value), expiresAt - DateTime.Now);
 
         public T Get<T>(string key)
         {
             var json = Db.StringGet(key);
-            return json.IsNull ? default(T) : JsonConvert.DeserializeObject<T>(json);
+            return json.IsNull ? default(T) : FromJson<T>(json);
         }
 
         public bool Remove(string key) => Db.KeyDelete(key);
 
-        public bool Add<T>(string key, T value) => Db.StringSet(key, JsonConvert.SerializeObject(value), when: When.NotExists);
+        public bool Add<T>(string key, T value) => Db.StringSet(key, ToJson(value), when: When.NotExists);
 
         public bool Expire(string key, int seconds) => Db.KeyExpire(key, TimeSpan.FromSeconds(seconds));
 
@@ -82,15 +89,15 @@ namespace ServiceStack.Redis
             readonly string listId;
             internal RedisList(IDatabase db, string listId) { this.db = db; this.listId = listId; }
 
-            public void Add(T item) => db.ListRightPush(listId, JsonConvert.SerializeObject(item));
+            public void Add(T item) => db.ListRightPush(listId, RedisClient.ToJson(item));
 
             public void AddRange(IEnumerable<T> items) =>
-                db.ListRightPush(listId, items.Select(item => (RedisValue)JsonConvert.SerializeObject(item)).ToArray());
+                db.ListRightPush(listId, items.Select(item => (RedisValue)RedisClient.ToJson(item)).ToArray());
 
-            public long RemoveValue(T item) => db.ListRemove(listId, JsonConvert.SerializeObject(item));
+            public long RemoveValue(T item) => db.ListRemove(listId, RedisClient.ToJson(item));
 
             public IEnumerator<T> GetEnumerator() =>
-                db.ListRange(listId).Select(json => JsonConvert.DeserializeObject<T>(json)).GetEnumerator();
+                db.ListRange(listId).Select(json => RedisClient.FromJson<T>(json)).GetEnumerator();
 
             IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
         }
