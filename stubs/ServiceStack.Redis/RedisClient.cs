@@ -17,7 +17,11 @@ namespace ServiceStack.Redis
         public RedisClient(string host, int port)
         {
             connection = new Lazy<ConnectionMultiplexer>(() => ConnectionMultiplexer.Connect(host + ":" + port));
+            AppDomain.CurrentDomain.ProcessExit += OnProcessExit;
         }
+
+        /// <summary>Mono can abort at exit while a connection's socket reads are pending: close it first.</summary>
+        void OnProcessExit(object sender, EventArgs e) => Dispose();
 
         internal IDatabase Db => connection.Value.GetDatabase();
 
@@ -52,6 +56,7 @@ namespace ServiceStack.Redis
 
         public void Dispose()
         {
+            AppDomain.CurrentDomain.ProcessExit -= OnProcessExit;
             if (connection.IsValueCreated)
                 connection.Value.Dispose();
         }
