@@ -16,8 +16,12 @@ namespace ServiceStack.Redis
 
         public RedisClient(string host, int port)
         {
-            connection = new Lazy<ConnectionMultiplexer>(() => ConnectionMultiplexer.Connect(host + ":" + port));
-            AppDomain.CurrentDomain.ProcessExit += OnProcessExit;
+            connection = new Lazy<ConnectionMultiplexer>(() =>
+            {
+                var multiplexer = ConnectionMultiplexer.Connect(host + ":" + port);
+                AppDomain.CurrentDomain.ProcessExit += OnProcessExit;
+                return multiplexer;
+            });
         }
 
         /// <summary>Mono can abort at exit while a connection's socket reads are pending: close it first.</summary>
