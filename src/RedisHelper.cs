@@ -73,7 +73,7 @@ namespace Common
         /// 获取key的值
         /// </summary>
         /// <typeparam name="T"></typeparam>
-        /// <param name="value"></param>
+        /// <param name="key"></param>
         /// <returns></returns>
         public T Get<T>(String key)
         {
